@@ -11,7 +11,6 @@ namespace BraveRia.Schema.VD.Tests
 	class Node : Base
 	{
 		string m_tag;
-		IAttributesMap m_attributes;
 
 		public Node(string tag, Base parent)
 			: base(parent)
@@ -26,13 +25,12 @@ namespace BraveRia.Schema.VD.Tests
 
 		public override bool StartElement(ParseParams pp)
 		{
-			m_attributes = pp.XmlAttributes;
-			return !m_attributes.ContainsKey("refuseStart");
+			return !pp.XmlAttributes.ContainsKey("refuseStart");
 		}
 
 		public override bool EndElement(ParseParams pp)
 		{
-			return !m_attributes.ContainsKey("refuseEnd");
+			return !pp.XmlAttributes.ContainsKey("refuseEnd");
 		}
 	} // class Node
 
