@@ -139,9 +139,8 @@ namespace BraveRia.Schema.VD
 			bool haveReq = null != m_req && m_req.Length > 0;
 			if (haveReq)
 			{
-				// Attribute names are separated by single spaces; two spaces in a row yield an
-				// empty name, which is then checked as a required attribute.
-				m_requiredAttributes = m_req.Split(' ');
+				// Attribute names are separated by spaces; empty names are skipped.
+				m_requiredAttributes = m_req.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 				return;
 			}
 			m_requiredAttributes = null;
@@ -330,11 +329,16 @@ namespace BraveRia.Schema.VD
 				{
 					if (null != pp.XmlAttributes && pp.XmlAttributes.ContainsKey(m_guid))
 					{
-						// The value must parse as a Guid; the Guid constructor throws on a
-						// malformed string rather than reporting a message.
-						Guid valueGuid = new Guid(pp.XmlAttributes[m_guid].String);
-
-						parent.RecordKeyValue(pp.Node, m_guid, valueGuid);
+						// The value must parse as a Guid; a malformed string is reported.
+						Guid valueGuid;
+						if (System.Guid.TryParse(pp.XmlAttributes[m_guid].String, out valueGuid))
+							parent.RecordKeyValue(pp.Node, m_guid, valueGuid);
+						else
+						{
+							if (null != pp.MsgList)
+								pp.MsgList.AppendError(pp.Node, "Invalid guid attribute: " + m_guid);
+							valid = false;
+						}
 					}
 					else
 					{

@@ -1,5 +1,5 @@
-using System;
 using System.IO;
+using System.Xml;
 using Xunit;
 
 namespace BraveRia.Schema.VD.Tests
@@ -86,10 +86,12 @@ namespace BraveRia.Schema.VD.Tests
 		}
 
 		[Fact]
-		public void MissingKeyAndGuid()
+		public void MissingKeyAndGuidOrMalformedGuid()
 		{
 			Assert.False(Validate("<a><b key=\"k\" guid=\"g\"/></a>", "<a><b/></a>"));
 			Assert.Equal(new string[] { "b: Missing key attribute: k", "b: Missing guid attribute: g" }, m_messages);
+			Assert.False(Validate("<a><b key=\"k\" guid=\"g\"/></a>", "<a><b k=\"1\" g=\"x\"/></a>"));
+			Assert.Equal(new string[] { "b: Invalid guid attribute: g" }, m_messages);
 		}
 
 		[Fact]
@@ -139,7 +141,7 @@ namespace BraveRia.Schema.VD.Tests
 		public void ResetAfterFailedDocument()
 		{
 			ValidNodeRecord vocabulary = VocabularyTests.Load("<a><b num=\"1\" guid=\"g\"/></a>");
-			Assert.Throws<FormatException>(delegate { Validate(vocabulary, "<a><b g=\"" + G1 + "\"/><b g=\"x\"/></a>"); });
+			Assert.Throws<XmlException>(delegate { Validate(vocabulary, "<a><b g=\"" + G1 + "\"/><b g=\"" + G1 + "\"/>"); });
 			Assert.True(Validate(vocabulary, "<a><b g=\"" + G1 + "\"/></a>"));
 			Assert.Empty(m_messages);
 		}
