@@ -27,8 +27,7 @@ namespace BraveRia.Schema.VD
 
 		public Base Create(string tag, Base parent)
 		{
-			Base b = new ValidNodeRecord(tag, parent);
-			return b;
+			return new ValidNodeRecord(tag, parent);
 		}
 
 		/// <summary>

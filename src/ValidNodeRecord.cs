@@ -136,8 +136,7 @@ namespace BraveRia.Schema.VD
 
 		void LoadRequiredAttributes()
 		{
-			bool haveReq = null != m_req && m_req.Length > 0;
-			if (haveReq)
+			if (null != m_req && m_req.Length > 0)
 			{
 				// Attribute names are separated by spaces; empty names are skipped.
 				m_requiredAttributes = m_req.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -473,7 +472,7 @@ namespace BraveRia.Schema.VD
 
 			// CUR
 			if (m_elementInstances < 10) sb.Append(" ");
-			sb.Append(m_elementInstances.ToString(""));
+			sb.Append(m_elementInstances);
 
 			// +
 			sb.Append(',');
